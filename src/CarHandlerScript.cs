@@ -1,0 +1,82 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CarHandlerScript : MonoBehaviour
+{
+	public RCC_CarControllerV3 CurrentCar;
+
+	public GameObject ParkingButton;
+
+	public GameObject GearObject;
+
+	public int CollisionCounter;
+
+	public Text CrashCounterText;
+
+	public GameObject ArrowImage;
+
+	private void Start()
+	{
+		CrashCounterText.text = CollisionCounter.ToString() + " / 3";
+		CurrentCar = GetComponent<RCC_CarControllerV3>();
+	}
+
+	private void Update()
+	{
+	}
+
+	private void OnCollisionEnter(Collision info)
+	{
+		CollisionCounter++;
+		CrashCounterText.text = CollisionCounter.ToString() + " / 3";
+		// The level fails on the third collision, which matches the "/ 3" display.
+		if (CollisionCounter > 2)
+		{
+			StartCoroutine(UIScriptHandler.uiHandler.CompleteAndFailed(teleport: false));
+		}
+	}
+
+	private void OnTriggerStay(Collider info)
+	{
+		if (info.gameObject.tag == "ParkingPoint")
+		{
+			ArrowImage.SetActive(value: true);
+			if (RCC_SceneManager.Instance.activePlayerVehicle.NGear)
+			{
+				StartCoroutine(WaitforParking());
+			}
+		}
+	}
+
+	private void OnTriggerEnter(Collider info)
+	{
+		if (info.gameObject.tag == "LevelFailedCollider")
+		{
+			StartCoroutine(UIScriptHandler.uiHandler.CompleteAndFailed(teleport: false));
+		}
+	}
+
+	private void OnTriggerExit(Collider info)
+	{
+		if (info.gameObject.tag == "ParkingPoint")
+		{
+			ArrowImage.SetActive(value: false);
+			// Leaving the spot hides the parking button even if a countdown has already shown it.
+			ParkingButton.SetActive(value: false);
+		}
+	}
+
+	private IEnumerator WaitforParking()
+	{
+		// Control is locked before the 3-second wait so the car stays in the spot. Completion
+		// passes teleport true, while both failure paths pass false.
+		GetComponent<RCC_CarControllerV3>().SetCanControl(canControl: false);
+		ParkingButton.SetActive(value: true);
+		GearObject.SetActive(value: false);
+		yield return new WaitForSeconds(3f);
+		ParkingButton.SetActive(value: false);
+		RCC_SceneManager.Instance.activePlayerVehicle.NGear = false;
+		StartCoroutine(UIScriptHandler.uiHandler.CompleteAndFailed(teleport: true));
+	}
+}

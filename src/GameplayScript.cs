@@ -1,0 +1,97 @@
+using System.Collections;
+using UnityEngine;
+
+public class GameplayScript : MonoBehaviour
+{
+	public GameObject cityEnv;
+
+	public GameObject[] Levels;
+
+	public GameObject[] Cars;
+
+	public GameObject[] CarPosition;
+
+	public GameObject RotationHand;
+
+	public GameObject[] InstructionsPanel;
+
+	private void Awake()
+	{
+		// The saved "Car" index must be within Cars.
+		Cars[PlayerPrefs.GetInt("Car")].SetActive(value: true);
+	}
+
+	private void Start()
+	{
+		if (PlayerPrefs.GetInt("level") < 3)
+		{
+			StartCoroutine(HandShow());
+		}
+		// Saved levels of 20 and above replay index 19, so Levels and CarPosition need 20 entries.
+		if (PlayerPrefs.GetInt("level") < 20)
+		{
+			LevelHandler(PlayerPrefs.GetInt("level"));
+		}
+		else
+		{
+			LevelHandler(19);
+		}
+		if (PlayerPrefs.GetInt("level") < 1)
+		{
+			StartCoroutine(ShowInstructions(0));
+		}
+	}
+
+	private IEnumerator ShowInstructions(int i)
+	{
+		yield return new WaitForSeconds(2.5f);
+		// A near-zero time scale holds gameplay while the panel is shown. OnNextInstruction
+		// restores it to 1.
+		Time.timeScale = 1E-05f;
+		InstructionsPanel[i].SetActive(value: true);
+	}
+
+	/// <summary>
+	/// data is 1-based. It closes panel data-1 and shows panel data after 2.5 s. A value of 4
+	/// closes all four panels, so InstructionsPanel needs at least four entries.
+	/// </summary>
+	public void OnNextInstruction(int data)
+	{
+		if (data == 4)
+		{
+			Time.timeScale = 1f;
+			InstructionsPanel[0].SetActive(value: false);
+			InstructionsPanel[1].SetActive(value: false);
+			InstructionsPanel[2].SetActive(value: false);
+			InstructionsPanel[3].SetActive(value: false);
+		}
+		else
+		{
+			Time.timeScale = 1f;
+			InstructionsPanel[data - 1].SetActive(value: false);
+			StartCoroutine(ShowInstructions(data));
+		}
+	}
+
+	private IEnumerator HandShow()
+	{
+		RotationHand.SetActive(value: true);
+		yield return new WaitForSeconds(5f);
+		RotationHand.SetActive(value: false);
+	}
+
+	private void Update()
+	{
+	}
+
+	private void LevelHandler(int currentLevel)
+	{
+		if (currentLevel > 3)
+		{
+			cityEnv.SetActive(value: true);
+		}
+		Levels[currentLevel].SetActive(value: true);
+		Cars[PlayerPrefs.GetInt("Car")].transform.position = CarPosition[currentLevel].transform.position;
+		Cars[PlayerPrefs.GetInt("Car")].transform.rotation = CarPosition[currentLevel].transform.rotation;
+	}
+}
