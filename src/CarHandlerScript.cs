@@ -33,7 +33,7 @@ public class CarHandlerScript : MonoBehaviour
 		// The level fails on the third collision, which matches the "/ 3" display.
 		if (CollisionCounter > 2)
 		{
-			StartCoroutine(UIScriptHandler.uiHandler.CompleteAndFailed(teleport: false));
+			StartCoroutine(UIScriptHandler.uiHandler.CompleteAndFailed(isCompleted: false));
 		}
 	}
 
@@ -53,7 +53,7 @@ public class CarHandlerScript : MonoBehaviour
 	{
 		if (info.gameObject.tag == "LevelFailedCollider")
 		{
-			StartCoroutine(UIScriptHandler.uiHandler.CompleteAndFailed(teleport: false));
+			StartCoroutine(UIScriptHandler.uiHandler.CompleteAndFailed(isCompleted: false));
 		}
 	}
 
@@ -70,13 +70,13 @@ public class CarHandlerScript : MonoBehaviour
 	private IEnumerator WaitforParking()
 	{
 		// Control is locked before the 3-second wait so the car stays in the spot. Completion
-		// passes teleport true, while both failure paths pass false.
+		// passes isCompleted true, while both failure paths pass false.
 		GetComponent<RCC_CarControllerV3>().SetCanControl(canControl: false);
 		ParkingButton.SetActive(value: true);
 		GearObject.SetActive(value: false);
 		yield return new WaitForSeconds(3f);
 		ParkingButton.SetActive(value: false);
 		RCC_SceneManager.Instance.activePlayerVehicle.NGear = false;
-		StartCoroutine(UIScriptHandler.uiHandler.CompleteAndFailed(teleport: true));
+		StartCoroutine(UIScriptHandler.uiHandler.CompleteAndFailed(isCompleted: true));
 	}
 }

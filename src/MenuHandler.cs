@@ -34,6 +34,7 @@ public class MenuHandler : MonoBehaviour {
         // The saved "Car" value indexes the camera positions directly, so it must stay within
         // CarSelectionCameraPos; a first run reads 0 and starts on the first car.
         carSel_CurrentPOs = CarSelectionCameraPos[PlayerPrefs.GetInt("Car")];
+        CarSelectionCounter = PlayerPrefs.GetInt("Car");
         CarSelectionCounterHandler();
         CurrentCurrency = PlayerPrefs.GetInt("currentCurrency");
         CurrentCurrencyText.text = CurrentCurrency.ToString();
@@ -274,8 +275,7 @@ public class MenuHandler : MonoBehaviour {
         {
             if (!PlayerPrefs.HasKey("Car_6"))
             {
-                // The price shown for car 6 is 40,000, but OnPurchaseCar requires 50,000 for it.
-                RequirdCurrencyText.text = "40,000";
+                RequirdCurrencyText.text = "50,000";
                 LockScreenimg.SetActive(true);
                 PurchaseButton.SetActive(true);
                 SelectCarBtn.SetActive(false);
@@ -284,6 +284,7 @@ public class MenuHandler : MonoBehaviour {
             {
                 RequirdCurrencyText.text = "None";
                 LockScreenimg.SetActive(false);
+                PurchaseButton.SetActive(false);
                 SelectCarBtn.SetActive(true);
                 PurchasedCarCounter = 6;
             }
@@ -392,16 +393,13 @@ public class MenuHandler : MonoBehaviour {
         }
         QualitySettings.SetQualityLevel(j);
     }
-    /// <summary>
-    /// With ads off, the quit panel never appears, and neither does this path to quitting.
-    /// </summary>
     public void OnQuit()
     {
         if (!PlayerPrefs.HasKey("ADSUNLOCK"))
         {
             admob.Admob.Instance().showBannerRelative(admob.AdSize.MediumRectangle, admob.AdPosition.BOTTOM_LEFT, 0, "defaultBanner");
-            QuitPanel.SetActive(true);
         }
+        QuitPanel.SetActive(true);
     }
     public void OnApplicationQuit()
     {
@@ -412,8 +410,8 @@ public class MenuHandler : MonoBehaviour {
         if (!PlayerPrefs.HasKey("ADSUNLOCK"))
         {
             admob.Admob.Instance().showBannerRelative(admob.AdSize.Banner, admob.AdPosition.TOP_LEFT, 0, "defaultBanner");
-            QuitPanel.SetActive(false);
         }
+        QuitPanel.SetActive(false);
     }
     /// <summary>
     /// Fades out, hides the old panel at 0.5 s, then shows the new one at 1 s while the screen is

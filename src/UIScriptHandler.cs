@@ -58,11 +58,11 @@ public class UIScriptHandler : MonoBehaviour {
         int seconds = ((int)TimeCounter % 60);        
         TimeText.text = minutes + ":" + seconds;
         // This fires once the whole seconds reach 0, so up to just under a second early. isTimeUp
-        // starts the fail sequence only once, but the timer keeps running after a completed park.
+        // starts the fail sequence only once, and never after a completed park.
         if (minutes < 1 && seconds < 1)
         {
             TimeText.text = "0:0";           
-            if (!isTimeUp)
+            if (!isTimeUp && !isCompleted)
             {
                 isTimeUp = true;
                 StartCoroutine(CompleteAndFailed(false));
@@ -114,6 +114,7 @@ public class UIScriptHandler : MonoBehaviour {
         admob.Admob.Instance().removeBanner("defaultBanner");
         StartCoroutine(waitforFadded());
         Time.timeScale = 1;
+        AudioListener.volume = isMusicPlay ? 1 : 0;
         LoadingHandler.isGameplay = false;
         SceneManager.LoadScene("Loading");
     }
@@ -135,8 +136,8 @@ public class UIScriptHandler : MonoBehaviour {
     }
     /// <summary>
     /// Shows the result text for 2.5 scaled seconds, then the result panel. Time is then nearly
-    /// frozen and sound muted; OnRestart, OnHome and OnNextLevel set the time scale back to 1 but
-    /// leave the volume at 0.
+    /// frozen and sound muted; OnRestart, OnHome and OnNextLevel set the time scale back to 1, and
+    /// the sound comes back as the music setting has it, in OnHome or the next Gameplay's Start.
     /// </summary>
     public IEnumerator CompleteAndFailed(bool isCompleted)
     {
