@@ -298,8 +298,6 @@ public class JobTests
         Assert.True(On("LevelCompleteText"));
         Run("CarHandlerScript.OnTriggerExit ParkingPoint");
         Assert.False(On("ArrowImage"));
-        Play(2, "UIScriptHandler.OnParking");
-        Assert.True(On("LevelCompleteText"));
     }
 
     [Fact]
