@@ -28,9 +28,14 @@ public class CarHandlerScript : MonoBehaviour
 
 	private void OnCollisionEnter(Collision info)
 	{
+		if (CollisionCounter > 2)
+		{
+			return;
+		}
 		CollisionCounter++;
 		CrashCounterText.text = CollisionCounter.ToString() + " / 3";
-		// The level fails on the third collision, which matches the "/ 3" display.
+		// The level fails on the third collision, which matches the "/ 3" display; later collisions
+		// are not counted.
 		if (CollisionCounter > 2)
 		{
 			StartCoroutine(UIScriptHandler.uiHandler.CompleteAndFailed(isCompleted: false));
@@ -42,7 +47,7 @@ public class CarHandlerScript : MonoBehaviour
 		if (info.gameObject.tag == "ParkingPoint")
 		{
 			ArrowImage.SetActive(value: true);
-			if (RCC_SceneManager.Instance.activePlayerVehicle.NGear)
+			if (RCC_SceneManager.Instance.activePlayerVehicle.NGear && CurrentCar.canControl)
 			{
 				StartCoroutine(WaitforParking());
 			}
@@ -69,8 +74,8 @@ public class CarHandlerScript : MonoBehaviour
 
 	private IEnumerator WaitforParking()
 	{
-		// Control is locked before the 3-second wait so the car stays in the spot. Completion
-		// passes isCompleted true, while both failure paths pass false.
+		// Control is locked before the 3-second wait so the car stays in the spot and OnTriggerStay
+		// starts no second wait. Completion passes isCompleted true, while both failure paths pass false.
 		GetComponent<RCC_CarControllerV3>().SetCanControl(canControl: false);
 		ParkingButton.SetActive(value: true);
 		GearObject.SetActive(value: false);

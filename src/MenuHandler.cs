@@ -305,7 +305,7 @@ public class MenuHandler : MonoBehaviour {
             CurrentCurrencyText.text = PlayerPrefs.GetInt("currentCurrency").ToString();
             CarSelectionCounterHandler();
         }
-        if (CarSelectionCounter == 2 && CurrentCurrency >= 10000)
+        else if (CarSelectionCounter == 2 && CurrentCurrency >= 10000)
         {
             PlayerPrefs.SetInt("Car_2", 1);
             CurrentCurrency = PlayerPrefs.GetInt("currentCurrency") - 10000;
@@ -313,7 +313,7 @@ public class MenuHandler : MonoBehaviour {
             CurrentCurrencyText.text = PlayerPrefs.GetInt("currentCurrency").ToString();
             CarSelectionCounterHandler();
         }
-        if (CarSelectionCounter == 3 && CurrentCurrency >= 16000)
+        else if (CarSelectionCounter == 3 && CurrentCurrency >= 16000)
         {
             PlayerPrefs.SetInt("Car_3", 1);
             CurrentCurrency = PlayerPrefs.GetInt("currentCurrency") - 16000;
@@ -321,7 +321,7 @@ public class MenuHandler : MonoBehaviour {
             CurrentCurrencyText.text = PlayerPrefs.GetInt("currentCurrency").ToString();
             CarSelectionCounterHandler();
         }
-        if (CarSelectionCounter == 4 && CurrentCurrency >= 24000)
+        else if (CarSelectionCounter == 4 && CurrentCurrency >= 24000)
         {
             PlayerPrefs.SetInt("Car_4", 1);
             CurrentCurrency = PlayerPrefs.GetInt("currentCurrency") - 24000;
@@ -329,7 +329,7 @@ public class MenuHandler : MonoBehaviour {
             CurrentCurrencyText.text = PlayerPrefs.GetInt("currentCurrency").ToString();
             CarSelectionCounterHandler();
         }
-        if (CarSelectionCounter == 5 && CurrentCurrency >= 30000)
+        else if (CarSelectionCounter == 5 && CurrentCurrency >= 30000)
         {
             PlayerPrefs.SetInt("Car_5", 1);
             CurrentCurrency = PlayerPrefs.GetInt("currentCurrency") - 30000;
@@ -337,7 +337,7 @@ public class MenuHandler : MonoBehaviour {
             CurrentCurrencyText.text = PlayerPrefs.GetInt("currentCurrency").ToString();
             CarSelectionCounterHandler();
         }
-        if (CarSelectionCounter == 6 && CurrentCurrency >= 50000)
+        else if (CarSelectionCounter == 6 && CurrentCurrency >= 50000)
         {
             PlayerPrefs.SetInt("Car_6", 1);
             CurrentCurrency = PlayerPrefs.GetInt("currentCurrency") - 50000;

@@ -135,9 +135,10 @@ public class UIScriptHandler : MonoBehaviour {
         StartCoroutine(CompleteAndFailed(true));
     }
     /// <summary>
-    /// Shows the result text for 2.5 scaled seconds, then the result panel. Time is then nearly
-    /// frozen and sound muted; OnRestart, OnHome and OnNextLevel set the time scale back to 1, and
-    /// the sound comes back as the music setting has it, in OnHome or the next Gameplay's Start.
+    /// Shows the result text for 2.5 scaled seconds, then the 1-second fade, then the result panel.
+    /// Time is then nearly frozen and sound muted; OnRestart, OnHome and OnNextLevel set the time
+    /// scale back to 1, and the sound comes back as the music setting has it, in OnHome or the next
+    /// Gameplay's Start.
     /// </summary>
     public IEnumerator CompleteAndFailed(bool isCompleted)
     {
@@ -147,7 +148,7 @@ public class UIScriptHandler : MonoBehaviour {
             LevelCompleteText.SetActive(true);
             yield return new WaitForSeconds(2.5f);
             LevelCompleteText.SetActive(false);
-            StartCoroutine(waitforFadded());
+            yield return StartCoroutine(waitforFadded());
             FaddedAnimation.SetBool("isfadded", false);
             LevelComplete.SetActive(true);
             Time.timeScale = 0.00001f;
@@ -180,7 +181,7 @@ public class UIScriptHandler : MonoBehaviour {
             LevelFailedText.SetActive(true);
             yield return new WaitForSeconds(2.5f);
             LevelFailedText.SetActive(false);
-            StartCoroutine(waitforFadded());
+            yield return StartCoroutine(waitforFadded());
             FaddedAnimation.SetBool("isfadded", false);
             LevelFailed.SetActive(true);
             Time.timeScale = 0.00001f;

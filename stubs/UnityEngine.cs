@@ -20,7 +20,7 @@ namespace UnityEngine
         internal static double clock;
         static readonly List<Routine> routines = new List<Routine>();
 
-        internal class Routine { public MonoBehaviour owner; public IEnumerator it; public double due; }
+        internal class Routine { public MonoBehaviour owner; public IEnumerator it; public double due; public Coroutine handle = new Coroutine(); }
 
         internal static void Load(string name)
         {
@@ -50,7 +50,7 @@ namespace UnityEngine
                 if (!again) foreach (var b in all.Where(b => !b.started)) { b.started = again = true; Send(b, "Start"); }
             }
             foreach (var b in Behaviours()) Send(b, "Update");
-            foreach (var r in routines.ToList()) if (r.due <= clock && !r.owner.gameObject.ended) Step(r);
+            foreach (var r in routines.ToList()) if (r.due <= clock && !r.owner.gameObject.ended && !(r.it.Current is Coroutine c && !c.done)) Step(r);
             foreach (var b in Behaviours()) Send(b, "LateUpdate");
         }
 
@@ -62,16 +62,22 @@ namespace UnityEngine
             target.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, Type.EmptyTypes)?.Invoke(target, null);
         }
 
-        internal static void Start(MonoBehaviour owner, IEnumerator it)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator it)
         {
             var r = new Routine { owner = owner, it = it };
             routines.Add(r);
             Step(r);
+            return r.handle;
         }
 
         static void Step(Routine r)
         {
-            if (!r.it.MoveNext()) routines.Remove(r);
+            if (!r.it.MoveNext())
+            {
+                routines.Remove(r);
+                r.handle.done = true;
+                foreach (var w in routines.Where(w => w.it.Current == r.handle).ToList()) Step(w);
+            }
             else r.due = clock + (r.it.Current is WaitForSeconds w ? w.seconds : 0);
         }
     }
@@ -126,7 +132,7 @@ namespace UnityEngine
         internal bool awoken, started;
 
         /// <summary>Runs the routine to its first yield at once, then on in the frames.</summary>
-        public void StartCoroutine(IEnumerator routine) => Host.Start(this, routine);
+        public Coroutine StartCoroutine(IEnumerator routine) => Host.Start(this, routine);
         public void Invoke(string methodName, float time) => StartCoroutine(Later(methodName, time));
         public static void print(object message) => Console.WriteLine(message);
 
@@ -197,6 +203,9 @@ namespace UnityEngine
     }
 
     /// <summary>Waits scaled time.</summary>
+    /// <summary>A started routine; a routine that yields it goes on once it ends.</summary>
+    public class Coroutine { internal bool done; }
+
     public class WaitForSeconds
     {
         internal readonly float seconds;

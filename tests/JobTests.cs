@@ -261,7 +261,7 @@ public class JobTests
         output = Run("UIScriptHandler.TimeCounter 2", "wait 1.5");
         Assert.Equal("0:0", Text("TimeText"));
         Assert.True(On("LevelFailedText"));
-        output += Run("wait 3");
+        output += Run("wait 4");
         Assert.True(On("LevelFailed"));
         Assert.Single(output.Split('\n'), l => l.Contains("show MediumRectangle"));
     }
@@ -280,7 +280,7 @@ public class JobTests
     [Fact]
     public void Job15_FailZone()
     {
-        Play(1, "CarHandlerScript.OnTriggerEnter LevelFailedCollider", "wait 2.5");
+        Play(1, "CarHandlerScript.OnTriggerEnter LevelFailedCollider", "wait 3.5");
         Assert.True(On("LevelFailed"));
     }
 
@@ -290,7 +290,7 @@ public class JobTests
         Play(1, "CarHandlerScript.OnTriggerStay ParkingPoint");
         Assert.True(On("ArrowImage"));
         Assert.False(On("ParkingButton"));
-        Run("RCC_CarControllerV3.NGear true", "CarHandlerScript.OnTriggerStay ParkingPoint");
+        Run("RCC_CarControllerV3.NGear true", "CarHandlerScript.OnTriggerStay ParkingPoint", "CarHandlerScript.OnTriggerStay ParkingPoint");
         Assert.True(On("ParkingButton"));
         Assert.False(On("GearObject") || Obj("Cars[0]").GetComponent<RCC_CarControllerV3>().canControl);
         Run("wait 3");
@@ -298,12 +298,13 @@ public class JobTests
         Assert.True(On("LevelCompleteText"));
         Run("CarHandlerScript.OnTriggerExit ParkingPoint");
         Assert.False(On("ArrowImage"));
+        Assert.Single(Run("wait 3.5").Split('\n'), l => l.Contains("show MediumRectangle"));
     }
 
     [Fact]
     public void Job17_LevelResult_RewardPaidOnce()
     {
-        var output = Play(1, "UIScriptHandler.OnParking", "wait 2.5");
+        var output = Play(1, "UIScriptHandler.OnParking", "wait 3.5");
         Assert.False(On("LevelCompleteText"));
         Assert.True(On("LevelComplete"));
         Assert.True(Time.timeScale < 0.001f);
@@ -311,7 +312,7 @@ public class JobTests
         Assert.Contains("[admob] show MediumRectangle", output);
         Assert.Equal(1000, Saved("currentCurrency"));
         Assert.Equal(2, Saved("UnlockLevel"));
-        Run("UIScriptHandler.OnRestart", "wait 0.2", "UIScriptHandler.OnParking", "wait 2.5");
+        Run("UIScriptHandler.OnRestart", "wait 0.2", "UIScriptHandler.OnParking", "wait 3.5");
         Assert.True(On("LevelComplete"));
         Assert.Equal(1000, Saved("currentCurrency"));
     }
@@ -319,7 +320,9 @@ public class JobTests
     [Fact]
     public void ParkedWithFourSecondsLeft_ShowsLevelCompleteAlone()
     {
-        Play(1, "UIScriptHandler.TimeCounter 4", "RCC_CarControllerV3.NGear true", "CarHandlerScript.OnTriggerStay ParkingPoint", "wait 6");
+        Play(1, "UIScriptHandler.TimeCounter 4", "RCC_CarControllerV3.NGear true", "CarHandlerScript.OnTriggerStay ParkingPoint", "wait 4");
+        Assert.False(On("LevelFailedText"));
+        Run("wait 3");
         Assert.True(On("LevelComplete"));
         Assert.False(On("LevelFailedText") || On("LevelFailed"));
     }
@@ -338,13 +341,13 @@ public class JobTests
     [Fact]
     public void Job19_AfterALevel_RestartNextAndHome()
     {
-        Play(1, "UIScriptHandler.OnParking", "wait 2.5", "UIScriptHandler.OnRestart", "wait 0.2");
+        Play(1, "UIScriptHandler.OnParking", "wait 3.5", "UIScriptHandler.OnRestart", "wait 0.2");
         Assert.True(On("Levels[1]"));
         Assert.Equal(1, Time.timeScale);
         Run("UIScriptHandler.OnNextLevel", "wait 0.2");
         Assert.True(On("Levels[2]"));
         Assert.Equal("LEVEL 3", Text("CurrentLevelText"));
-        Run("UIScriptHandler.OnParking", "wait 2.5", "UIScriptHandler.OnHome", "wait 0.2");
+        Run("UIScriptHandler.OnParking", "wait 3.5", "UIScriptHandler.OnHome", "wait 0.2");
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         Assert.Equal(1, AudioListener.volume);
         Assert.Equal(1, Time.timeScale);
@@ -389,7 +392,7 @@ public class JobTests
         PlayerPrefs.SetInt("ADSUNLOCK", 1);
         var output = Menu("wait 2.5") + Play(1, "UIScriptHandler.OnPauseGame");
         Assert.True(On("PausePanel"));
-        output += Run("UIScriptHandler.OnResumeGame", "UIScriptHandler.OnParking", "wait 2.5");
+        output += Run("UIScriptHandler.OnResumeGame", "UIScriptHandler.OnParking", "wait 3.5");
         Assert.True(On("LevelComplete"));
         Assert.DoesNotContain("show", output);
     }
