@@ -202,10 +202,10 @@ namespace UnityEngine
         public static float timeScale = 1;
     }
 
-    /// <summary>Waits scaled time.</summary>
     /// <summary>A started routine; a routine that yields it goes on once it ends.</summary>
     public class Coroutine { internal bool done; }
 
+    /// <summary>Waits scaled time.</summary>
     public class WaitForSeconds
     {
         internal readonly float seconds;
