@@ -157,11 +157,10 @@ namespace UnityEngine
     public class Collider : Component { }
     public class Collision { public GameObject gameObject; }
 
+    /// <summary>Plain: no animation plays here, so a parameter set on it goes nowhere.</summary>
     public class Animator : Component
     {
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out var v) && v;
+        public void SetBool(string name, bool value) { }
     }
 
     public record struct Vector3(float x, float y, float z)
