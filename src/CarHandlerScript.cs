@@ -18,7 +18,7 @@ public class CarHandlerScript : MonoBehaviour
 
 	private void Start()
 	{
-		CrashCounterText.text = CollisionCounter.ToString() + " / 3";
+		CrashCounterText.text = CollisionCounter + " / 3";
 		CurrentCar = GetComponent<RCC_CarControllerV3>();
 	}
 
@@ -33,12 +33,12 @@ public class CarHandlerScript : MonoBehaviour
 			return;
 		}
 		CollisionCounter++;
-		CrashCounterText.text = CollisionCounter.ToString() + " / 3";
+		CrashCounterText.text = CollisionCounter + " / 3";
 		// The level fails on the third collision, which matches the "/ 3" display; later collisions
 		// are not counted.
 		if (CollisionCounter > 2)
 		{
-			StartCoroutine(UIScriptHandler.uiHandler.CompleteAndFailed(isCompleted: false));
+			StartCoroutine(UIScriptHandler.uiHandler.CompleteAndFailed(false));
 		}
 	}
 
@@ -46,7 +46,7 @@ public class CarHandlerScript : MonoBehaviour
 	{
 		if (info.gameObject.tag == "ParkingPoint")
 		{
-			ArrowImage.SetActive(value: true);
+			ArrowImage.SetActive(true);
 			if (RCC_SceneManager.Instance.activePlayerVehicle.NGear && CurrentCar.canControl)
 			{
 				StartCoroutine(WaitforParking());
@@ -58,7 +58,7 @@ public class CarHandlerScript : MonoBehaviour
 	{
 		if (info.gameObject.tag == "LevelFailedCollider")
 		{
-			StartCoroutine(UIScriptHandler.uiHandler.CompleteAndFailed(isCompleted: false));
+			StartCoroutine(UIScriptHandler.uiHandler.CompleteAndFailed(false));
 		}
 	}
 
@@ -66,9 +66,9 @@ public class CarHandlerScript : MonoBehaviour
 	{
 		if (info.gameObject.tag == "ParkingPoint")
 		{
-			ArrowImage.SetActive(value: false);
+			ArrowImage.SetActive(false);
 			// Leaving the spot hides the parking button even if a countdown has already shown it.
-			ParkingButton.SetActive(value: false);
+			ParkingButton.SetActive(false);
 		}
 	}
 
@@ -76,12 +76,12 @@ public class CarHandlerScript : MonoBehaviour
 	{
 		// Control is locked before the 3-second wait so the car stays in the spot and OnTriggerStay
 		// starts no second wait. Completion passes isCompleted true, while both failure paths pass false.
-		GetComponent<RCC_CarControllerV3>().SetCanControl(canControl: false);
-		ParkingButton.SetActive(value: true);
-		GearObject.SetActive(value: false);
+		GetComponent<RCC_CarControllerV3>().SetCanControl(false);
+		ParkingButton.SetActive(true);
+		GearObject.SetActive(false);
 		yield return new WaitForSeconds(3f);
-		ParkingButton.SetActive(value: false);
+		ParkingButton.SetActive(false);
 		RCC_SceneManager.Instance.activePlayerVehicle.NGear = false;
-		StartCoroutine(UIScriptHandler.uiHandler.CompleteAndFailed(isCompleted: true));
+		StartCoroutine(UIScriptHandler.uiHandler.CompleteAndFailed(true));
 	}
 }

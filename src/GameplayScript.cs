@@ -18,7 +18,7 @@ public class GameplayScript : MonoBehaviour
 	private void Awake()
 	{
 		// The saved "Car" index must be within Cars.
-		Cars[PlayerPrefs.GetInt("Car")].SetActive(value: true);
+		Cars[PlayerPrefs.GetInt("Car")].SetActive(true);
 	}
 
 	private void Start()
@@ -47,8 +47,8 @@ public class GameplayScript : MonoBehaviour
 		yield return new WaitForSeconds(2.5f);
 		// A near-zero time scale holds gameplay while the panel is shown. OnNextInstruction
 		// restores it to 1.
-		Time.timeScale = 1E-05f;
-		InstructionsPanel[i].SetActive(value: true);
+		Time.timeScale = 0.00001f;
+		InstructionsPanel[i].SetActive(true);
 	}
 
 	/// <summary>
@@ -60,24 +60,24 @@ public class GameplayScript : MonoBehaviour
 		if (data == 4)
 		{
 			Time.timeScale = 1f;
-			InstructionsPanel[0].SetActive(value: false);
-			InstructionsPanel[1].SetActive(value: false);
-			InstructionsPanel[2].SetActive(value: false);
-			InstructionsPanel[3].SetActive(value: false);
+			InstructionsPanel[0].SetActive(false);
+			InstructionsPanel[1].SetActive(false);
+			InstructionsPanel[2].SetActive(false);
+			InstructionsPanel[3].SetActive(false);
 		}
 		else
 		{
 			Time.timeScale = 1f;
-			InstructionsPanel[data - 1].SetActive(value: false);
+			InstructionsPanel[data - 1].SetActive(false);
 			StartCoroutine(ShowInstructions(data));
 		}
 	}
 
 	private IEnumerator HandShow()
 	{
-		RotationHand.SetActive(value: true);
+		RotationHand.SetActive(true);
 		yield return new WaitForSeconds(5f);
-		RotationHand.SetActive(value: false);
+		RotationHand.SetActive(false);
 	}
 
 	private void Update()
@@ -88,9 +88,9 @@ public class GameplayScript : MonoBehaviour
 	{
 		if (currentLevel > 3)
 		{
-			cityEnv.SetActive(value: true);
+			cityEnv.SetActive(true);
 		}
-		Levels[currentLevel].SetActive(value: true);
+		Levels[currentLevel].SetActive(true);
 		Cars[PlayerPrefs.GetInt("Car")].transform.position = CarPosition[currentLevel].transform.position;
 		Cars[PlayerPrefs.GetInt("Car")].transform.rotation = CarPosition[currentLevel].transform.rotation;
 	}
