@@ -24,20 +24,20 @@ public class UIViewport : MonoBehaviour
 	{
 		if (topLeft != null && bottomRight != null)
 		{
-			Vector3 vector = sourceCamera.WorldToScreenPoint(topLeft.position);
-			Vector3 vector2 = sourceCamera.WorldToScreenPoint(bottomRight.position);
+			Vector3 topLeftPoint = sourceCamera.WorldToScreenPoint(topLeft.position);
+			Vector3 bottomRightPoint = sourceCamera.WorldToScreenPoint(bottomRight.position);
 			// Viewport rect is normalized, with y taken from the bottom-right corner because
 			// screen y grows upward. For example, corners at (100,500) and (300,200) on a
 			// 1000x1000 screen give (0.1, 0.2, 0.2, 0.3).
-			Rect rect = new Rect(vector.x / (float)Screen.width, vector2.y / (float)Screen.height, (vector2.x - vector.x) / (float)Screen.width, (vector.y - vector2.y) / (float)Screen.height);
-			float value = fullSize * rect.height;
+			Rect rect = new Rect(topLeftPoint.x / Screen.width, bottomRightPoint.y / Screen.height, (bottomRightPoint.x - topLeftPoint.x) / Screen.width, (topLeftPoint.y - bottomRightPoint.y) / Screen.height);
+			float size = fullSize * rect.height;
 			if (rect != mCam.rect)
 			{
 				mCam.rect = rect;
 			}
-			if (mCam.orthographicSize != value)
+			if (mCam.orthographicSize != size)
 			{
-				mCam.orthographicSize = value;
+				mCam.orthographicSize = size;
 			}
 		}
 	}
