@@ -52,12 +52,12 @@ public class GameplayScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// data is 1-based. It closes panel data-1 and shows panel data after 2.5 s. A value of 4
+	/// Closes panel nextPanel-1 and shows panel nextPanel after 2.5 s, so it starts at 1. A value of 4
 	/// closes all four panels, so InstructionsPanel needs at least four entries.
 	/// </summary>
-	public void OnNextInstruction(int data)
+	public void OnNextInstruction(int nextPanel)
 	{
-		if (data == 4)
+		if (nextPanel == 4)
 		{
 			Time.timeScale = 1f;
 			InstructionsPanel[0].SetActive(false);
@@ -68,8 +68,8 @@ public class GameplayScript : MonoBehaviour
 		else
 		{
 			Time.timeScale = 1f;
-			InstructionsPanel[data - 1].SetActive(false);
-			StartCoroutine(ShowInstructions(data));
+			InstructionsPanel[nextPanel - 1].SetActive(false);
+			StartCoroutine(ShowInstructions(nextPanel));
 		}
 	}
 

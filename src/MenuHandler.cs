@@ -123,9 +123,9 @@ public class MenuHandler : MonoBehaviour {
     /// True steps to the previous car, false to the next. The index is not clamped here; the arrow
     /// buttons disabled in CarSelectionCounterHandler keep it within 0 to 6.
     /// </summary>
-    public void CarSelectionButton(bool CarCounterHandler)
+    public void CarSelectionButton(bool isPrevious)
     {
-        if (CarCounterHandler)
+        if (isPrevious)
         {
             CarSelectionCounter--;
             carSel_CurrentPOs = CarSelectionCameraPos[CarSelectionCounter];
