@@ -163,7 +163,6 @@ public class MenuHandler : MonoBehaviour {
         else
         {
             CarSelectionBtn[1].interactable = true;
-            CarSelectionBtn[1].interactable = true;
         }
     }
     /// <summary>

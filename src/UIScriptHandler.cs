@@ -44,7 +44,7 @@ public class UIScriptHandler : MonoBehaviour {
             AudioListener.volume = 0;
         }
         // Saved levels start at 0, so level 0 shows as "LEVEL 1".
-        CurrentLevelText.text =("LEVEL "+(PlayerPrefs.GetInt("level")+1)).ToString();
+        CurrentLevelText.text ="LEVEL "+(PlayerPrefs.GetInt("level")+1);
         if (!PlayerPrefs.HasKey("ADSUNLOCK"))
         {
             admob.Admob.Instance().showBannerRelative(admob.AdSize.Banner, admob.AdPosition.TOP_LEFT, 0, "defaultBanner");
@@ -53,7 +53,7 @@ public class UIScriptHandler : MonoBehaviour {
     // Update is called once per frame
     void Update () {
         // TimeCounter is in seconds; 125.7 shows as "2:5". Seconds are not zero-padded.
-        TimeCounter -= Time.deltaTime*1;
+        TimeCounter -= Time.deltaTime;
         int minutes = (int)TimeCounter / 60;
         int seconds = ((int)TimeCounter % 60);        
         TimeText.text = minutes + ":" + seconds;
